@@ -85,3 +85,16 @@ public sealed record DocumentIndexUsage(
     DateTimeOffset? WindowStart,
     string? Note,
     IReadOnlyList<IndexUsage> Indexes);
+
+/// <summary>The metadata columns a <see cref="StoredDocument"/> carries.</summary>
+public enum DocumentMetadataField
+{
+    Id,
+    Version,
+    LastModified,
+    Created,
+    TenantId,
+    IsDeleted,
+    DeletedAt,
+    DocumentType,
+}

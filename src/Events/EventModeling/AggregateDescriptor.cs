@@ -30,3 +30,13 @@ public sealed record AggregateDescriptor(
     /// </summary>
     public EventModelProvenance? Provenance { get; init; }
 }
+
+/// <summary>What an <see cref="AggregateDescriptor"/> describes.</summary>
+public enum AggregateKind
+{
+    /// <summary>An aggregate type.</summary>
+    Aggregate,
+
+    /// <summary>A declared aggregate state type.</summary>
+    State,
+}

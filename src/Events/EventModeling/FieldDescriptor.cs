@@ -62,6 +62,11 @@ public sealed record FieldDescriptor(string Name, TypeDescriptor Type)
     public string? Description { get; init; }
 
     /// <summary>
+    /// The title the field carries in place of its code name, or <c>null</c>.
+    /// </summary>
+    public string? Label { get; init; }
+
+    /// <summary>
     /// The text shows only the name, the type name and the cardinality and optionality markers.
     /// Tag, Identity, Pii, Generated, Mapping and Description are left out, so two fields that
     /// differ only in those flags print the same.
@@ -72,4 +77,11 @@ public sealed record FieldDescriptor(string Name, TypeDescriptor Type)
         // gives "Tags: String[]?". A single required field gives "Tags: String".
         return $"{Name}: {Type.Name}{(Cardinality == FieldCardinality.Many ? "[]" : "")}{(Optional ? "?" : "")}";
     }
+}
+
+/// <summary>Whether a field holds one value or many.</summary>
+public enum FieldCardinality
+{
+    One,
+    Many,
 }

@@ -107,3 +107,15 @@ public sealed record HandlerRelationshipDescriptor(TypeDescriptor? HandlerType, 
         };
     }
 }
+
+/// <summary>Which kind of publication a <see cref="HandlerRelationshipDescriptor"/> records.</summary>
+public enum PublisherKind
+{
+    Handler,
+    HttpEndpoint,
+    GrpcEndpoint,
+    DirectBusCall,
+    ProjectionSideEffect,
+    Scheduled,
+    External,
+}

@@ -260,6 +260,24 @@ public sealed record HotspotDescriptor(
     }
 
     /// <summary>
+    /// The sources label one type two ways and the model kept one. The claims carry the quoted
+    /// labels.
+    /// </summary>
+    public static HotspotDescriptor LabelDisagreement(
+        string typeName,
+        EventModelClaim winner,
+        EventModelClaim loser) =>
+        new(
+            HotspotOrigin.LabelDisagreement,
+            $"{typeName} is labelled {winner.Value} and {loser.Value} — kept {winner.Value}, dropped {loser.Value}. " +
+            "Give it one [EventModelLabel].",
+            null)
+        {
+            WinningClaim = winner,
+            LosingClaim = loser
+        };
+
+    /// <summary>
     /// One service hosts several Event Models and the merge collapsed them
     /// into one: no fact places the seam between them, so producer/consumer
     /// and versioning cannot be read back out of the model (#276). The text
@@ -332,4 +350,23 @@ public sealed record HotspotDescriptor(
 
         return hash.ToHashCode();
     }
+}
+
+/// <summary>Where a <see cref="HotspotDescriptor"/> came from.</summary>
+public enum HotspotOrigin
+{
+    Prose,
+    UndeclaredRule,
+    DuplicateRule,
+    UnclaimedRule,
+    InferredHint,
+    UndeclaredRejection,
+    IncompleteInformation,
+    PendingSpecification,
+    UnresolvedSpecification,
+    PatternViolation,
+    SourceDisagreement,
+    SliceCollision,
+    ModelCollapse,
+    LabelDisagreement,
 }

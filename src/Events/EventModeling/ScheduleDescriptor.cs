@@ -91,3 +91,11 @@ public sealed record ScheduleDescriptor
             _ => Name ?? "scheduled"
         };
 }
+
+/// <summary>How a <see cref="ScheduleDescriptor"/> fires.</summary>
+public enum ScheduleKind
+{
+    Interval,
+    Cron,
+    Named,
+}

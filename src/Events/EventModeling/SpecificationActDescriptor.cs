@@ -159,3 +159,15 @@ public sealed record SpecificationActDescriptor
         _ => Kind.ToString()
     };
 }
+
+/// <summary>The verb of a <see cref="SpecificationActDescriptor"/>.</summary>
+public enum SpecificationActKind
+{
+    MessageReceived,
+    MessagePublished,
+    HttpRequest,
+    ReadModelQueried,
+    TimeAdvances,
+    ForeignEventReceived,
+    ScheduledMessagesExecute,
+}

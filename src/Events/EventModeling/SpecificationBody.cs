@@ -188,3 +188,10 @@ internal static class SpecificationText
         return " { " + string.Join(", ", values.Select(x => x.Key + ": " + x.Value)) + " }";
     }
 }
+
+/// <summary>Whether a specification was agreed or is only proposed.</summary>
+public enum SpecificationStatus
+{
+    Agreed,
+    Proposed,
+}

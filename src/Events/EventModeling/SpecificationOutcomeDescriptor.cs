@@ -247,3 +247,32 @@ public sealed record SpecificationOutcomeDescriptor(SpecificationOutcomeKind Kin
         };
     }
 }
+
+/// <summary>The shape of a read-model outcome.</summary>
+public enum SpecificationReadModelShape
+{
+    /// <summary>One row, by its values.</summary>
+    Single,
+
+    /// <summary>Several rows.</summary>
+    Rows,
+
+    /// <summary>No row at all.</summary>
+    None,
+}
+
+/// <summary>How a read-model outcome's rows are matched.</summary>
+public enum SpecificationMatchMode
+{
+    /// <summary>The rows are exactly these.</summary>
+    Exact,
+
+    /// <summary>The rows contain these.</summary>
+    Subset,
+}
+
+/// <summary>The flavour of a refusal.</summary>
+public enum SpecificationRefusalKind
+{
+    Refused,
+}
