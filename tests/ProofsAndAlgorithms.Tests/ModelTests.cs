@@ -293,6 +293,19 @@ public class ModelTests
         Assert.False(EventModelProvenance.Derived.Outranks(EventModelProvenance.Derived));
     }
 
+    [Fact]
+    public void Handler_relationships_become_slices_that_a_model_links()
+    {
+        var place = new HandlerRelationshipDescriptor(Scanned("OrderHandler"), placeOrder, [orderPlaced], order);
+        var notify = new HandlerRelationshipDescriptor(Scanned("NotifyHandler"), orderPlaced, [], null) { Kind = PublisherKind.HttpEndpoint };
+
+        var model = new EventModelDescriptor("Shop", [place.ToSliceDescriptor("Place order"), notify.ToSliceDescriptor()]);
+
+        var link = Assert.Single(model.Links);
+        Assert.Equal(("Place order", "OrderPlaced", EventModelLinkKind.EventTriggers), (link.FromSlice, link.ToSlice, link.Kind));
+        Assert.Equal(EventModelElement.IdFor("OrderPlaced", EventModelElementKind.Command, "Shop.OrderPlaced"), link.ToElementId);
+    }
+
     [Theory]
     [InlineData(PublisherKind.Handler, SlicePattern.Command, TriggerKind.MessageHandler)]
     [InlineData(PublisherKind.HttpEndpoint, SlicePattern.Command, TriggerKind.Http)]
