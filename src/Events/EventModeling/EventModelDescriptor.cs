@@ -532,22 +532,7 @@ public sealed record EventModelDescriptor
         else
         {
             type = secondStronger ? second.Type : first.Type;
-            // When the two types share a short name, the claims show full names so the report
-            // tells them apart.
-            var sameName = string.Equals(first.Type.Name, second.Type.Name, System.StringComparison.Ordinal);
-            string display(JasperFx.Descriptors.TypeDescriptor t) =>
-                sameName ? t.FullName : t.Name;
-            var firstClaim = new EventModelClaim(firstRank, display(first.Type));
-            var secondClaim = new EventModelClaim(secondRank, display(second.Type));
-            // The stronger claim is always passed first, whichever argument it came from.
-            var hotspot = secondStronger
-                ? HotspotDescriptor.SourceDisagreement(EventModelRole.TagType, secondClaim, firstClaim)
-                : HotspotDescriptor.SourceDisagreement(EventModelRole.TagType, firstClaim, secondClaim);
-            var prefix = $"{EventModelRole.TagType}:";
-            // This rewrite assumes the hotspot text begins with "TagType:". Those characters are
-            // sliced off whatever they are, and "TagType of <tag name>:" is put in their place, so
-            // the message names the tag.
-            disagreement(hotspot with { Text = $"{EventModelRole.TagType} of {first.Name}:{hotspot.Text[prefix.Length..]}" });
+            disagreement(TypeDisagreement(EventModelRole.TagType, first.Name, first.Type, firstRank, second.Type, secondRank, secondStronger));
         }
 
         // The name and every other member come from first.
@@ -637,21 +622,38 @@ public sealed record EventModelDescriptor
 
             // Two descriptions that answer differently are a conflict to surface, keyed by
             // the aggregate they describe.
-            var sameName = string.Equals(first.IdentityType.Name, second.IdentityType.Name, System.StringComparison.Ordinal);
-            string display(JasperFx.Descriptors.TypeDescriptor type) =>
-                sameName ? type.FullName : type.Name;
-            var firstClaim = new EventModelClaim(firstRank, display(first.IdentityType));
-            var secondClaim = new EventModelClaim(secondRank, display(second.IdentityType));
-            var hotspot = firstStronger
-                ? HotspotDescriptor.SourceDisagreement(EventModelRole.AggregateIdentity, firstClaim, secondClaim)
-                : HotspotDescriptor.SourceDisagreement(EventModelRole.AggregateIdentity, secondClaim, firstClaim);
-            var prefix = $"{EventModelRole.AggregateIdentity}:";
-            // Same rewrite as for tags, keyed by the kept entry's type name. The text must begin
-            // with the role prefix.
-            disagreement(hotspot with { Text = $"{EventModelRole.AggregateIdentity} of {entry.Type.Name}:{hotspot.Text[prefix.Length..]}" });
+            disagreement(TypeDisagreement(EventModelRole.AggregateIdentity, entry.Type.Name,
+                first.IdentityType, firstRank, second.IdentityType, secondRank, !firstStronger));
         }
 
         return entry with { IdentityType = identityType, Provenance = provenance };
+    }
+
+    /// <summary>
+    /// The <see cref="HotspotDescriptor.SourceDisagreement" /> two declarations make when they give
+    /// one <paramref name="role" /> different types, its text naming <paramref name="subject" />.
+    /// </summary>
+    internal static HotspotDescriptor TypeDisagreement(
+        EventModelRole role, string subject,
+        JasperFx.Descriptors.TypeDescriptor first, EventModelProvenance firstRank,
+        JasperFx.Descriptors.TypeDescriptor second, EventModelProvenance secondRank, bool secondStronger)
+    {
+        // When the two types share a short name, the claims show full names so the report
+        // tells them apart.
+        var sameName = string.Equals(first.Name, second.Name, System.StringComparison.Ordinal);
+        string display(JasperFx.Descriptors.TypeDescriptor t) =>
+            sameName ? t.FullName : t.Name;
+        var firstClaim = new EventModelClaim(firstRank, display(first));
+        var secondClaim = new EventModelClaim(secondRank, display(second));
+        // The stronger claim is always passed first, whichever argument it came from.
+        var hotspot = secondStronger
+            ? HotspotDescriptor.SourceDisagreement(role, secondClaim, firstClaim)
+            : HotspotDescriptor.SourceDisagreement(role, firstClaim, secondClaim);
+        var prefix = $"{role}:";
+        // This rewrite assumes the hotspot text begins with "<role>:". Those characters are
+        // sliced off whatever they are, and "<role> of <subject>:" is put in their place, so
+        // the message names what the declarations disagree about.
+        return hotspot with { Text = $"{role} of {subject}:{hotspot.Text[prefix.Length..]}" };
     }
 
     /// <summary>

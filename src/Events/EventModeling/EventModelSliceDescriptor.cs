@@ -123,7 +123,7 @@ public sealed record EventModelSliceDescriptor(
             var collision = HotspotDescriptor.SliceCollision(Name,
                 new EventModelClaim(firstRank, handler.FullName),
                 new EventModelClaim(secondRank, otherHandler.FullName));
-            return this with { Hotspots = join(Hotspots, [collision], (x, y) => x.Origin == y.Origin && x.Text == y.Text) };
+            return this with { Hotspots = join(Hotspots, [collision], sameHotspot) };
         }
 
         var merged = this with
@@ -141,7 +141,7 @@ public sealed record EventModelSliceDescriptor(
             AggregateTypes = join(AggregateTypes, other.AggregateTypes, SameType),
             Reads = join(Reads, other.Reads, (x, y) => string.Equals(x.Tag, y.Tag, StringComparison.Ordinal) && SameType(x.Type, y.Type)),
             BoundaryQuery = BoundaryQuery.IsEmpty ? other.BoundaryQuery : BoundaryQuery,
-            Hotspots = join(Hotspots, other.Hotspots, (x, y) => x.Origin == y.Origin && x.Text == y.Text),
+            Hotspots = join(Hotspots, other.Hotspots, sameHotspot),
             Pattern = Pattern ?? other.Pattern,
             TriggerKind = TriggerKind ?? other.TriggerKind,
             TriggerOrigin = TriggerOrigin ?? other.TriggerOrigin,
@@ -158,6 +158,9 @@ public sealed record EventModelSliceDescriptor(
     }
 
     private IEnumerable<EventModelProvenance> rungs() => Provenance is { } provenance ? MergedRungs.Append(provenance) : MergedRungs;
+
+    // Hotspots are kept once per origin and text, as the model's merge keeps them.
+    private static bool sameHotspot(HotspotDescriptor x, HotspotDescriptor y) => x.Origin == y.Origin && x.Text == y.Text;
 
     // First-seen order, without repeats.
     private static IReadOnlyList<T> join<T>(IReadOnlyList<T> first, IReadOnlyList<T> second, Func<T, T, bool> same)

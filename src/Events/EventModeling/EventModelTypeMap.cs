@@ -9,28 +9,23 @@ namespace JasperFx.Events.EventModeling;
 internal static class EventModelTypeMap
 {
     /// <summary>Visits every type of <paramref name="model"/>; a struct visitor keeps its state.</summary>
-    public static void Walk<TVisitor>(EventModelDescriptor model, ref TVisitor visitor) where TVisitor : IEventModelTypeVisitor
-    {
-        // The lambda holds a copy, which is handed back once the walk is done.
-        var walker = visitor;
-        Map(model, (type, rung) =>
-        {
-            walker.Visit(type, rung);
-            return type;
-        });
-        visitor = walker;
-    }
+    public static void Walk<TVisitor>(EventModelDescriptor model, ref TVisitor visitor) where TVisitor : IEventModelTypeVisitor =>
+        visitor = walk(visitor, visit => Map(model, visit));
 
     /// <summary>Visits every type of <paramref name="slice"/>; a struct visitor keeps its state.</summary>
-    public static void Walk<TVisitor>(EventModelSliceDescriptor slice, ref TVisitor visitor) where TVisitor : IEventModelTypeVisitor
+    public static void Walk<TVisitor>(EventModelSliceDescriptor slice, ref TVisitor visitor) where TVisitor : IEventModelTypeVisitor =>
+        visitor = walk(visitor, visit => Map(slice, visit));
+
+    // The lambda holds the visitor, which is handed back once the map has shown it every type.
+    private static TVisitor walk<TVisitor>(TVisitor visitor, Action<Func<TypeDescriptor, EventModelProvenance, TypeDescriptor>> map)
+        where TVisitor : IEventModelTypeVisitor
     {
-        var walker = visitor;
-        Map(slice, (type, rung) =>
+        map((type, rung) =>
         {
-            walker.Visit(type, rung);
+            visitor.Visit(type, rung);
             return type;
         });
-        visitor = walker;
+        return visitor;
     }
 
     /// <summary>A copy of <paramref name="model"/> with every type replaced by <paramref name="map"/>'s answer.</summary>

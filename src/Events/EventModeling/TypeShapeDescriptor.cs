@@ -41,19 +41,10 @@ public sealed record TypeShapeDescriptor(TypeDescriptor Type, IReadOnlyList<Fiel
                 continue;
             }
 
-            var first = fields[at];
-            if (!EventModelSliceDescriptor.SameType(first.Type, field.Type))
+            if (!EventModelSliceDescriptor.SameType(fields[at].Type, field.Type))
             {
-                // Reported as a tag's disagreement is, with the shape and field in place of the role.
-                var sameName = string.Equals(first.Type.Name, field.Type.Name, StringComparison.Ordinal);
-                string display(TypeDescriptor t) => sameName ? t.FullName : t.Name;
-                var firstClaim = new EventModelClaim(firstRank, display(first.Type));
-                var secondClaim = new EventModelClaim(secondRank, display(field.Type));
-                var hotspot = secondStronger
-                    ? HotspotDescriptor.SourceDisagreement(EventModelRole.Fields, secondClaim, firstClaim)
-                    : HotspotDescriptor.SourceDisagreement(EventModelRole.Fields, firstClaim, secondClaim);
-                var prefix = $"{EventModelRole.Fields}:";
-                disagreement(hotspot with { Text = $"{EventModelRole.Fields} of {Type.Name}.{field.Name}:{hotspot.Text[prefix.Length..]}" });
+                disagreement(EventModelDescriptor.TypeDisagreement(EventModelRole.Fields, Type.Name + "." + field.Name,
+                    fields[at].Type, firstRank, field.Type, secondRank, secondStronger));
             }
 
             if (secondStronger)
