@@ -127,6 +127,37 @@ public class LabelTests
     }
 
     [Fact]
+    public void Merging_keeps_one_label_per_type_and_places_each_dropped_spelling_on_its_slices_or_the_model()
+    {
+        var first = new EventModelDescriptor("Shop",
+        [
+            new EventModelSliceDescriptor("Place order", null, null, null, null, [Scanned("OrderPlaced", "Order placed")], [], []),
+        ])
+        {
+            Shapes = [new TypeShapeDescriptor(Scanned("Address", "Address"), [])],
+        }.WithProvenance(EventModelProvenance.Declared);
+        var second = new EventModelDescriptor("Shop",
+        [
+            new EventModelSliceDescriptor("Board", null, null, null, null, [], [Scanned("OrderPlaced", "Order received")], []) { Pattern = SlicePattern.View },
+        ])
+        {
+            Shapes = [new TypeShapeDescriptor(Scanned("Address", "Postal address"), [])],
+        }.WithProvenance(EventModelProvenance.Observed);
+
+        var model = EventModelSetDescriptor.For("shop", [first, second]).Sole!;
+
+        Assert.Equal(["Order placed", "Order placed"],
+            model.Slices.SelectMany(x => x.EmittedEvents.Concat(x.ConsumedEvents)).Select(x => x.Label));
+        const string dropped = "OrderPlaced is labelled \"Order placed\" and \"Order received\" — kept \"Order placed\", dropped \"Order received\". Give it one [EventModelLabel].";
+        Assert.All(model.Slices, slice => Assert.Equal(dropped,
+            Assert.Single(slice.Hotspots, x => x.Origin == HotspotOrigin.LabelDisagreement).Text));
+        Assert.Equal(EventModelTitleResolution.Label, EventModelLabelLookup.For(model).ResolveType("Order placed").Resolution);
+        Assert.Equal("OrderPlaced", EventModelLabelLookup.For(model).ResolveType("Order placed").Type!.Name);
+        Assert.StartsWith("Address is labelled \"Address\" and \"Postal address\"",
+            Assert.Single(model.Hotspots, x => x.Origin == HotspotOrigin.LabelDisagreement).Text);
+    }
+
+    [Fact]
     public void Labels_are_read_from_types_members_parameters_and_enum_members()
     {
         Assert.Equal("Till receipt", EventModelLabels.Of(typeof(Receipt)));

@@ -386,7 +386,10 @@ public sealed record EventModelDescriptor
     /// </summary>
     /// <remarks>
     /// Slices join by name, aggregates and shapes by type, tags by name; domain assignments
-    /// are made distinct and hotspots are kept once per origin and text.
+    /// are made distinct and hotspots are kept once per origin and text. Labels are reconciled
+    /// across the whole model by <see cref="EventModelLabelIndex" />: each type carries the label
+    /// kept, and each spelling dropped is a hotspot on every slice using the type, or on the
+    /// model when no slice does.
     /// </remarks>
     public static EventModelDescriptor Merge(string name, System.Collections.Generic.IEnumerable<EventModelDescriptor> descriptors)
     {
@@ -399,8 +402,10 @@ public sealed record EventModelDescriptor
         var declaredAggregates = new System.Collections.Generic.List<JasperFx.Descriptors.TypeDescriptor>();
         var tags = new System.Collections.Generic.List<EventTagDescriptor>();
         var shapes = new System.Collections.Generic.List<TypeShapeDescriptor>();
+        var labels = new EventModelLabelIndex();
         foreach (var descriptor in descriptors)
         {
+            labels.Collect(descriptor);
             assignments.AddRange(descriptor.DomainAssignments);
             foreach (var tag in descriptor.Tags)
             {
@@ -490,14 +495,23 @@ public sealed record EventModelDescriptor
         // chapters and domains.
         placeSnapshotsOfDeclaredAggregates(slices, declaredAggregates);
 
-        return new EventModelDescriptor(name, slices)
+        var stamped = labels.Stamp(new EventModelDescriptor(name, slices)
         {
             Aggregates = aggregates,
-            Hotspots = hotspots,
             DomainAssignments = distinctAssignments,
             Tags = tags,
             Shapes = shapes,
-        };
+        });
+        var placed = stamped.Slices.ToList();
+        foreach (var hotspot in labels.PlaceDisagreements(placed))
+        {
+            if (hotspotKeys.Add($"{hotspot.Origin}:{hotspot.Text}"))
+            {
+                hotspots.Add(hotspot);
+            }
+        }
+
+        return stamped with { Slices = placed, Hotspots = hotspots };
     }
 
     /// <summary>
