@@ -151,8 +151,8 @@ public class LabelTests
         const string dropped = "OrderPlaced is labelled \"Order placed\" and \"Order received\" — kept \"Order placed\", dropped \"Order received\". Give it one [EventModelLabel].";
         Assert.All(model.Slices, slice => Assert.Equal(dropped,
             Assert.Single(slice.Hotspots, x => x.Origin == HotspotOrigin.LabelDisagreement).Text));
-        Assert.Equal(EventModelTitleResolution.Label, EventModelLabelLookup.For(model).ResolveType("Order placed").Resolution);
-        Assert.Equal("OrderPlaced", EventModelLabelLookup.For(model).ResolveType("Order placed").Type!.Name);
+        var title = EventModelLabelLookup.For(model).ResolveType("Order placed");
+        Assert.Equal((EventModelTitleResolution.Label, "OrderPlaced"), (title.Resolution, title.Type!.Name));
         Assert.StartsWith("Address is labelled \"Address\" and \"Postal address\"",
             Assert.Single(model.Hotspots, x => x.Origin == HotspotOrigin.LabelDisagreement).Text);
     }
