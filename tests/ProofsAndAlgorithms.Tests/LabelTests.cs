@@ -146,14 +146,15 @@ public class LabelTests
 
         var model = EventModelSetDescriptor.For("shop", [first, second]).Sole!;
 
-        Assert.Equal(["Order placed", "Order placed"],
+        // The observed spelling outranks the declared one that was seen first.
+        Assert.Equal(["Order received", "Order received"],
             model.Slices.SelectMany(x => x.EmittedEvents.Concat(x.ConsumedEvents)).Select(x => x.Label));
-        const string dropped = "OrderPlaced is labelled \"Order placed\" and \"Order received\" — kept \"Order placed\", dropped \"Order received\". Give it one [EventModelLabel].";
+        const string dropped = "OrderPlaced is labelled \"Order received\" and \"Order placed\" — kept \"Order received\", dropped \"Order placed\". Give it one [EventModelLabel].";
         Assert.All(model.Slices, slice => Assert.Equal(dropped,
             Assert.Single(slice.Hotspots, x => x.Origin == HotspotOrigin.LabelDisagreement).Text));
-        var title = EventModelLabelLookup.For(model).ResolveType("Order placed");
+        var title = EventModelLabelLookup.For(model).ResolveType("Order received");
         Assert.Equal((EventModelTitleResolution.Label, "OrderPlaced"), (title.Resolution, title.Type!.Name));
-        Assert.StartsWith("Address is labelled \"Address\" and \"Postal address\"",
+        Assert.StartsWith("Address is labelled \"Postal address\" and \"Address\"",
             Assert.Single(model.Hotspots, x => x.Origin == HotspotOrigin.LabelDisagreement).Text);
     }
 

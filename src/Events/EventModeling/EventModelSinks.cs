@@ -158,10 +158,10 @@ internal sealed class EventModelLabelIndex : IEventModelTypeVisitor
             if (_declared.TryGetValue(type.Name, out var declared)) return declared.Label;
 
             var name = onlyRealTypeNamed(type.Name);
-            return name != null && _real.TryGetValue(name, out var real) ? real.Label : null;
+            return name != null && _merged.TryGetValue(name, out var real) ? real.Label : null;
         }
 
-        return _real.TryGetValue(type.FullName, out var label) ? label.Label : null;
+        return _merged.TryGetValue(type.FullName, out var label) ? label.Label : null;
     }
 
     private void observe(TypeDescriptor type, EventModelProvenance rung)
@@ -188,10 +188,10 @@ internal sealed class EventModelLabelIndex : IEventModelTypeVisitor
         string name, string label, EventModelProvenance rung)
     {
         var candidate = new Entry(label, rung);
-        // Among real types byRung is false, so the first spelling seen always stays. For example,
-        // if "Order" arrives before "Purchase", "Order" is kept whatever the provenance.
+        // Real types and declarations alike settle by provenance; between equal provenances the
+        // first spelling seen stays.
         entries[key] = entries.TryGetValue(key, out var current)
-            ? settle(name, current, candidate, byRung: !real, real, key)
+            ? settle(name, current, candidate, byRung: true, real, key)
             : candidate;
     }
 
@@ -258,9 +258,10 @@ internal sealed class EventModelLabelIndex : IEventModelTypeVisitor
     private void resolve()
     {
         if (_resolved) return;
-        // Running again re-settles declarations already merged. An equal label is not a
-        // disagreement, and the key set drops repeats.
+        // Each run merges afresh from the real types' own labels, so a name that has since become
+        // ambiguous no longer carries its declaration's label. The key set drops repeats.
         _resolved = true;
+        _merged = new(_real, StringComparer.Ordinal);
 
         // A declaration merges into the real type sharing its name, and only when that name is unambiguous:
         // two same-named real types can exist, and the declaration could not say which one it belongs to.
@@ -269,7 +270,7 @@ internal sealed class EventModelLabelIndex : IEventModelTypeVisitor
             var full = onlyRealTypeNamed(name);
             // Here byRung is true, so a declaration replaces the real label only when its
             // provenance wins.
-            if (full != null) _real[full] = _real.TryGetValue(full, out var current) ? settle(name, current, new(label, rung), byRung: true, real: true, id: full) : new(label, rung);
+            if (full != null) _merged[full] = _merged.TryGetValue(full, out var current) ? settle(name, current, new(label, rung), byRung: true, real: true, id: full) : new(label, rung);
         }
     }
 
@@ -295,6 +296,7 @@ internal sealed class EventModelLabelIndex : IEventModelTypeVisitor
     private static bool isDeclaration(TypeDescriptor type) => string.IsNullOrEmpty(type.AssemblyName);
 
     private readonly System.Collections.Generic.Dictionary<string, Entry> _real = new(StringComparer.Ordinal);
+    private System.Collections.Generic.Dictionary<string, Entry> _merged = new(StringComparer.Ordinal);
     private readonly System.Collections.Generic.Dictionary<string, Entry> _declared = new(StringComparer.Ordinal);
     private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.HashSet<string>> _realNames = new(StringComparer.Ordinal);
     private readonly System.Collections.Generic.List<Disagreement> _disagreements = new();

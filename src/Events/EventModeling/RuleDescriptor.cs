@@ -30,7 +30,7 @@ public sealed record RuleDescriptor
     /// "<c>\r\n</c>" and "<c>\n</c>" are the same rule, and a blank rule is
     /// no rule at all.
     /// </summary>
-    public static string? Normalize(string text) => string.IsNullOrWhiteSpace(text) ? null : text.Trim();
+    public static string? Normalize(string text) => string.IsNullOrWhiteSpace(text) ? null : text.Trim().Replace("\r\n", "\n");
 
     /// <summary>
     /// Whether two rule texts name the same rule
