@@ -5,14 +5,14 @@ namespace JasperFx.Events.EventModeling;
 /// </summary>
 /// <remarks>
 /// <para>
-/// The front page's rule × example map (<c>DESIGN.md</c> §12.1.8): one row
+/// The front page's rule × example map: one row
 /// per rule, one mark per example, and <c>—</c> the hotspot the caller owns.
 /// </para>
 /// <para>
 /// Rules the specifications claim although the slice does not declare them are
 /// part of the map too: no slice has a rules card for them, and a map that
 /// only saw declared rules would never show the one case that matters. They
-/// are the §12.1.3 hotspots, so <see cref="Declared"/> is false and the
+/// are the <see cref="HotspotOrigin.UndeclaredRule"/> hotspots, so <see cref="Declared"/> is false and the
 /// origin is this same map's authority.
 /// </para>
 /// </remarks>
@@ -29,7 +29,7 @@ public sealed record ExampleMapRule
         this.Specifications = Specifications ?? [];
     }
 
-    /// <summary>The rule text, in the form the renderer was given — a map cell previously dropped a genuine trailing empty line, so the words are kept exactly as written (#350).</summary>
+    /// <summary>The rule text, in the form the renderer was given — a map cell previously dropped a genuine trailing empty line, so the words are kept exactly as written.</summary>
     public string Text { get; init; }
 
     /// <summary>
@@ -38,10 +38,10 @@ public sealed record ExampleMapRule
     /// </summary>
     public IReadOnlyList<string> Specifications { get; init; }
 
-    /// <summary>False when the slice does not declare this rule (§12.1.3).</summary>
+    /// <summary>False when the slice does not declare this rule.</summary>
     public bool Declared { get; init; }
 
-    /// <summary>The slice's declaration provenance gate, when one is wired (#134).</summary>
+    /// <summary>The slice's declaration provenance gate, when one is wired.</summary>
     public EventModelProvenance? Provenance { get; init; }
 
     /// <summary>True when at least one specification claims the rule.</summary>

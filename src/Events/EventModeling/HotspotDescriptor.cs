@@ -4,11 +4,11 @@ namespace JasperFx.Events.EventModeling;
 
 /// <summary>
 /// One unknown in an Event Model: either a claim the sources disagree about,
-/// or something the information-completeness check found missing (#116).
+/// or something the information-completeness check found missing.
 /// </summary>
 /// <remarks>
 /// A descriptor is the data; a <c>Hotspot</c> is the orange sticky it becomes
-/// when rendered (DESIGN.md §7). A hotspot is a negotiation, not an error, so
+/// when rendered. A hotspot is a negotiation, not an error, so
 /// nothing here stops a model from saying anything.
 /// </remarks>
 public sealed record HotspotDescriptor(
@@ -73,7 +73,7 @@ public sealed record HotspotDescriptor(
 
     /// <summary>
     /// A question the hotspot cluster asks openly, with nothing to choose
-    /// between. Rendered as a red sticky (DESIGN.md §7).
+    /// between. Rendered as a red sticky.
     /// </summary>
     public static HotspotDescriptor Question(string text) =>
         new(HotspotOrigin.Prose, text) { IsQuestion = true };
@@ -81,7 +81,7 @@ public sealed record HotspotDescriptor(
     /// <summary>
     /// A slice's <c>Rule</c> declarations and the specifications' examples do
     /// not agree on the set of rules — the model-level equivalent of a
-    /// discriminator defined only on one side of a test contract (#270).
+    /// discriminator defined only on one side of a test contract.
     /// </summary>
     public static HotspotDescriptor UndeclaredRule(
         string rule,
@@ -95,7 +95,7 @@ public sealed record HotspotDescriptor(
     /// A slice's <c>Rule</c> declarations and the specifications' examples do
     /// not agree on the set of rules — the declared direction: the rule has no
     /// example. <i>No example</i> is not <i>incomplete</i>: a rule with no
-    /// example claims no covering (<c>DESIGN.md</c> §16).
+    /// example claims no covering.
     /// </summary>
     public static HotspotDescriptor UnclaimedRule(string rule) =>
         new(
@@ -103,14 +103,13 @@ public sealed record HotspotDescriptor(
             "The rule '" + rule + "' has no example: no specification claims it") { Rule = rule };
 
     /// <summary>
-    /// A hint the seams imply (<c>DESIGN.md</c> §16), never fact. A place
+    /// A hint the seams imply, never fact. A place
     /// itself states evidence only; the shape's clause that reads it as the
-    /// named role settles the rest, and says who that is (§29.6.4) — so the
+    /// named role settles the rest, and says who that is — so the
     /// hint stands where the clause fails exactly as it stands where the
-    /// clause holds (§29.6.3). An inference makes no claim at all, so the hint
+    /// clause holds. An inference makes no claim at all, so the hint
     /// stands for any thing of its kind: the resolution is the concrete
-    /// "<c>InferredArtifactType</c>"/"<c>InferredPurpose</c>" reading named in
-    /// <c>DESIGN.md</c> §29.6.1.
+    /// "<c>InferredArtifactType</c>"/"<c>InferredPurpose</c>" reading.
     /// </summary>
     public static HotspotDescriptor InferredHint(
         InferredHintDescriptor hint,
@@ -126,7 +125,7 @@ public sealed record HotspotDescriptor(
 
     /// <summary>
     /// A specification refuses with a reason the slice does not declare —
-    /// the outcome-set equivalent of a discriminator (#270). Declared role:
+    /// the outcome-set equivalent of a discriminator. Declared role:
     /// <see cref="EventModelRole.RejectionReasons"/>.
     /// </summary>
     public static HotspotDescriptor UndeclaredRejection(
@@ -140,7 +139,7 @@ public sealed record HotspotDescriptor(
     /// A place has no slice-level fact the seams determine, and the source has
     /// nowhere to say it. This is missing <i>information</i>, not an
     /// <i>unknown</i>: the model is complete enough to draw, the officials see
-    /// it laid out in the session (<c>DESIGN.md</c> §7.3).
+    /// it laid out in the session.
     /// </summary>
     public static HotspotDescriptor IncompleteInformation(
         string sliceName,
@@ -156,7 +155,7 @@ public sealed record HotspotDescriptor(
 
     /// <summary>
     /// A Gherkin file's own frontmatter asks not to be rendered yet
-    /// (<c>Status: proposed</c>, <c>DESIGN.md</c> §10.5). The specification
+    /// (<c>Status: proposed</c>). The specification
     /// rides along with its carrier; the <i>status</i> card names the carrier
     /// too, so the officials see at a glance that this agreement was not
     /// reached — orange, negotiated — rather than red.
@@ -174,10 +173,10 @@ public sealed record HotspotDescriptor(
 
     /// <summary>
     /// A pattern forbids a role the slice filled in anyway — state in a
-    /// query, for the instance the pattern names (selfhost.md §14). The
+    /// query, for the instance the pattern names. The
     /// resolution names what was filled and what the pattern allows, which is
     /// already on the slice — it never names a file, because a file is a
-    /// projection and the slice is authoritative (selfhost.md §12.4).
+    /// projection and the slice is authoritative.
     /// </summary>
     public static HotspotDescriptor PatternViolation(SlicePattern pattern, EventModelRole role, string value) =>
         new(HotspotOrigin.PatternViolation,
@@ -189,9 +188,8 @@ public sealed record HotspotDescriptor(
         new(HotspotOrigin.Prose, text);
 
     /// <summary>
-    /// An event-modelling role's sources disagree and the model kept one
-    /// (<c>DESIGN.md</c> §12). Text is in the officials' vocabulary, never a
-    /// file section (<c>selfhost.md</c> §12.4).
+    /// An event-modelling role's sources disagree and the model kept one.
+    /// Text is in the officials' vocabulary, never a file section.
     /// </summary>
     public static HotspotDescriptor SourceDisagreement(
         EventModelRole role,
@@ -235,7 +233,7 @@ public sealed record HotspotDescriptor(
     /// merge folds it by identity and spares it a card of its own, which
     /// stranded its specifications and rules beside the one the seams had
     /// drawn. Kept; if the seams drew one where the file drew none, the reverse
-    /// has to stop making two as well (#437).
+    /// has to stop making two as well.
     /// </summary>
     public static HotspotDescriptor SliceCollision(
         string sliceName,
@@ -280,8 +278,8 @@ public sealed record HotspotDescriptor(
     /// <summary>
     /// One service hosts several Event Models and the merge collapsed them
     /// into one: no fact places the seam between them, so producer/consumer
-    /// and versioning cannot be read back out of the model (#276). The text
-    /// names the note that would make them apart; the resolution (#139/#140)
+    /// and versioning cannot be read back out of the model. The text
+    /// names the note that would make them apart; the resolution
     /// arrives with the affordance.
     /// </summary>
     public static HotspotDescriptor ModelCollapse(string serviceName, IEnumerable<string> modelNames)

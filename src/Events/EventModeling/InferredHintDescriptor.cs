@@ -4,13 +4,13 @@ using JasperFx.Descriptors;
 namespace JasperFx.Events.EventModeling;
 
 /// <summary>
-/// One thing the seams imply about a slice (<c>DESIGN.md</c> §16): a word, the
+/// One thing the seams imply about a slice: a word, the
 /// role it points at, and optionally the type it reads. The clause is what
-/// implies the hint, so the hint is never fact; the clause says who that is
-/// (§29.6.4), and a declaration never waits on it (§10.12).
+/// implies the hint, so the hint is never fact; the clause says who that is,
+/// and a declaration never waits on it.
 /// </summary>
 /// <remarks>
-/// Type-bearing (<c>DESIGN.md</c> §26): a message seam and a type seam are
+/// Type-bearing: a message seam and a type seam are
 /// the same place written two ways, so the reader carries both and a test of
 /// the model that typed a hint wants a type cannot be answered by a string.
 /// A negative answer promotes the hint to a hotspot.
@@ -22,7 +22,7 @@ public sealed record InferredHintDescriptor(
     /// <summary>
     /// The type the hint reads, or <c>null</c> when it reads no place at all:
     /// an aggregate inferred from placement, or a pattern inferred from a
-    /// name, where there is nothing to type (<c>DESIGN.md</c> §26).
+    /// name, where there is nothing to type.
     /// </summary>
     public TypeDescriptor? Type { get; init; }
 

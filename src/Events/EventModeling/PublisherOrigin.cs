@@ -3,7 +3,7 @@ using JasperFx.Descriptors;
 namespace JasperFx.Events.EventModeling;
 
 /// <summary>
-/// How a projection is observable from outside its plane (#276, #330): via an
+/// How a projection is observable from outside its plane: via an
 /// HTTP endpoint, a gRPC method, or both, with an optional free-text label.
 /// </summary>
 /// <remarks>
@@ -16,9 +16,8 @@ public sealed record PublisherOrigin
     /// <summary>
     /// The HTTP route (<c>GET /payments/{id}</c>). The method and route name
     /// are named facts of the endpoint, not positions inside the path: they
-    /// are the surface the named <c>Json</c> contract travels on
-    /// (<c>DESIGN.md</c> §26.10.2). Route names are unique across the whole
-    /// document (§5.7).
+    /// are the surface the named <c>Json</c> contract travels on.
+    /// Route names are unique across the whole document.
     /// </summary>
     public string? HttpRoute { get; init; }
 
@@ -39,7 +38,7 @@ public sealed record PublisherOrigin
     public string? GrpcMethod { get; init; }
 
     /// <summary>
-    /// The type the government <i>is over</i> (<c>DESIGN.md</c> §26.10.1) — a
+    /// The type the government <i>is over</i> — a
     /// live projection in the named-contract sense, which is a different
     /// thing from a <i>type</i>, so it wears <see cref="TypeDescriptor"/>
     /// and a producer can match it to a schema with

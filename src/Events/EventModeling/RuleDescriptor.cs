@@ -21,7 +21,7 @@ public sealed record RuleDescriptor
     /// </summary>
     public string Text { get; init; }
 
-    /// <summary>The source the attestation resolver ruled true (<c>selfhost.md</c> §12, #134).</summary>
+    /// <summary>The source the attestation resolver ruled true.</summary>
     public EventModelProvenance? Provenance { get; init; } = null;
 
     /// <summary>
@@ -33,8 +33,7 @@ public sealed record RuleDescriptor
     public static string? Normalize(string text) => string.IsNullOrWhiteSpace(text) ? null : text.Trim().Replace("\r\n", "\n");
 
     /// <summary>
-    /// Whether two rule texts name the same rule
-    /// (<c>DESIGN.md</c> §12.1.4).
+    /// Whether two rule texts name the same rule.
     /// </summary>
     public static bool SameText(string first, string second)
     {
