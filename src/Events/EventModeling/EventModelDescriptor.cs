@@ -1,4 +1,5 @@
 using System.Linq;
+using JasperFx.Descriptors;
 
 namespace JasperFx.Events.EventModeling;
 
@@ -10,24 +11,24 @@ namespace JasperFx.Events.EventModeling;
 public sealed record EventModelDescriptor
 {
     private readonly string _name;
-    private readonly System.Collections.Generic.IReadOnlyList<EventModelSliceDescriptor> _slices;
-    private readonly System.Collections.Generic.IReadOnlyList<AggregateDescriptor> _aggregates;
-    private readonly System.Collections.Generic.IReadOnlyList<DomainAssignmentDescriptor> _domainAssignments;
-    private readonly System.Collections.Generic.IReadOnlyList<HotspotDescriptor> _hotspots;
-    private readonly System.Collections.Generic.IReadOnlyList<EventTagDescriptor> _tags;
-    private readonly System.Collections.Generic.IReadOnlyList<TypeShapeDescriptor> _shapes;
+    private readonly IReadOnlyList<EventModelSliceDescriptor> _slices;
+    private readonly IReadOnlyList<AggregateDescriptor> _aggregates;
+    private readonly IReadOnlyList<DomainAssignmentDescriptor> _domainAssignments;
+    private readonly IReadOnlyList<HotspotDescriptor> _hotspots;
+    private readonly IReadOnlyList<EventTagDescriptor> _tags;
+    private readonly IReadOnlyList<TypeShapeDescriptor> _shapes;
 
-    public EventModelDescriptor(string Name, System.Collections.Generic.IReadOnlyList<EventModelSliceDescriptor> Slices)
+    public EventModelDescriptor(string Name, IReadOnlyList<EventModelSliceDescriptor> Slices)
     {
         _name = Name;
         // Only Slices is guarded against null here. The init setters store whatever they are
         // given, null included.
-        _slices = Slices ?? System.Array.Empty<EventModelSliceDescriptor>();
-        _aggregates = System.Array.Empty<AggregateDescriptor>();
-        _domainAssignments = System.Array.Empty<DomainAssignmentDescriptor>();
-        _hotspots = System.Array.Empty<HotspotDescriptor>();
-        _tags = System.Array.Empty<EventTagDescriptor>();
-        _shapes = System.Array.Empty<TypeShapeDescriptor>();
+        _slices = Slices ?? Array.Empty<EventModelSliceDescriptor>();
+        _aggregates = Array.Empty<AggregateDescriptor>();
+        _domainAssignments = Array.Empty<DomainAssignmentDescriptor>();
+        _hotspots = Array.Empty<HotspotDescriptor>();
+        _tags = Array.Empty<EventTagDescriptor>();
+        _shapes = Array.Empty<TypeShapeDescriptor>();
     }
 
     /// <summary>The model's name.</summary>
@@ -38,28 +39,28 @@ public sealed record EventModelDescriptor
     }
 
     /// <summary>Slices in declaration order.</summary>
-    public System.Collections.Generic.IReadOnlyList<EventModelSliceDescriptor> Slices
+    public IReadOnlyList<EventModelSliceDescriptor> Slices
     {
         get => _slices;
         init => _slices = value;
     }
 
     /// <summary>The aggregates the selection declares, merged by type.</summary>
-    public System.Collections.Generic.IReadOnlyList<AggregateDescriptor> Aggregates
+    public IReadOnlyList<AggregateDescriptor> Aggregates
     {
         get => _aggregates;
         init => _aggregates = value;
     }
 
     /// <summary>The domain assignments the selection declares.</summary>
-    public System.Collections.Generic.IReadOnlyList<DomainAssignmentDescriptor> DomainAssignments
+    public IReadOnlyList<DomainAssignmentDescriptor> DomainAssignments
     {
         get => _domainAssignments;
         init => _domainAssignments = value;
     }
 
     /// <summary>The hotspots the selection carries.</summary>
-    public System.Collections.Generic.IReadOnlyList<HotspotDescriptor> Hotspots
+    public IReadOnlyList<HotspotDescriptor> Hotspots
     {
         get => _hotspots;
         init => _hotspots = value;
@@ -68,7 +69,7 @@ public sealed record EventModelDescriptor
     /// <summary>
     /// The declared shapes of the model's types, merged by type.
     /// </summary>
-    public System.Collections.Generic.IReadOnlyList<TypeShapeDescriptor> Shapes
+    public IReadOnlyList<TypeShapeDescriptor> Shapes
     {
         get => _shapes;
         init => _shapes = value;
@@ -78,14 +79,14 @@ public sealed record EventModelDescriptor
     /// The declared shape of <paramref name="type" />, or <c>null</c> when nothing declared
     /// it.
     /// </summary>
-    public TypeShapeDescriptor ShapeOf(JasperFx.Descriptors.TypeDescriptor type) =>
+    public TypeShapeDescriptor ShapeOf(TypeDescriptor type) =>
         Shapes.FirstOrDefault(x => EventModelSliceDescriptor.SameType(x.Type, type));
 
     /// <summary>
     /// The event tags the selection declares, keyed by tag name and merged across
     /// descriptors.
     /// </summary>
-    public System.Collections.Generic.IReadOnlyList<EventTagDescriptor> Tags
+    public IReadOnlyList<EventTagDescriptor> Tags
     {
         get => _tags;
         init => _tags = value;
@@ -95,7 +96,7 @@ public sealed record EventModelDescriptor
     /// The declared tag named <paramref name="tag" />, or <c>null</c>.
     /// </summary>
     public EventTagDescriptor TagNamed(string tag) =>
-        Tags.FirstOrDefault(x => string.Equals(x.Name, tag, System.StringComparison.Ordinal));
+        Tags.FirstOrDefault(x => string.Equals(x.Name, tag, StringComparison.Ordinal));
 
     /// <summary>
     /// The full subset-query a boundary slice consults — its own terms, each widened by the
@@ -106,7 +107,7 @@ public sealed record EventModelDescriptor
     /// </remarks>
     public BoundaryQueryDescriptor BoundaryQueryFor(EventModelSliceDescriptor slice)
     {
-        System.ArgumentNullException.ThrowIfNull(slice);
+        ArgumentNullException.ThrowIfNull(slice);
 
         // An empty query is returned as the same instance. Otherwise a new descriptor is always
         // built, even if nothing was folded.
@@ -116,7 +117,7 @@ public sealed record EventModelDescriptor
             return query;
         }
 
-        var terms = new System.Collections.Generic.List<BoundaryQueryTerm>();
+        var terms = new List<BoundaryQueryTerm>();
         foreach (var term in query.Terms)
         {
             // The types are copied so that widening never alters the slice's own term. Original
@@ -124,7 +125,7 @@ public sealed record EventModelDescriptor
             var types = term.EventTypes.ToList();
 
             // The reads this term's tag selects.
-            foreach (var read in slice.Reads.Where(x => string.Equals(x.Tag, term.Tag, System.StringComparison.Ordinal)))
+            foreach (var read in slice.Reads.Where(x => string.Equals(x.Tag, term.Tag, StringComparison.Ordinal)))
             {
                 foreach (var folded in FoldedEventsOf(read))
                 {
@@ -137,7 +138,7 @@ public sealed record EventModelDescriptor
 
         return new BoundaryQueryDescriptor(terms);
 
-        static void addType(System.Collections.Generic.List<JasperFx.Descriptors.TypeDescriptor> list, JasperFx.Descriptors.TypeDescriptor type)
+        static void addType(List<TypeDescriptor> list, TypeDescriptor type)
         {
             // This dedupes by SameType, so a type already in the term is not added twice. The
             // first occurrence wins.
@@ -155,11 +156,11 @@ public sealed record EventModelDescriptor
     ///
     /// Empty when nothing matches the read's type.
     /// </summary>
-    public System.Collections.Generic.IReadOnlyList<JasperFx.Descriptors.TypeDescriptor> FoldedEventsOf(BoundaryReadDescriptor read)
+    public IReadOnlyList<TypeDescriptor> FoldedEventsOf(BoundaryReadDescriptor read)
     {
-        System.ArgumentNullException.ThrowIfNull(read);
+        ArgumentNullException.ThrowIfNull(read);
 
-        var found = new System.Collections.Generic.List<JasperFx.Descriptors.TypeDescriptor>();
+        var found = new List<TypeDescriptor>();
         // Aggregates' applied events come first, then each matching slice's consumed events in
         // slice order, deduped by SameType.
         foreach (var aggregate in Aggregates.Where(x => EventModelSliceDescriptor.SameType(x.Type, read.Type)))
@@ -182,7 +183,7 @@ public sealed record EventModelDescriptor
 
         return found;
 
-        void add(System.Collections.Generic.IEnumerable<JasperFx.Descriptors.TypeDescriptor> types)
+        void add(IEnumerable<TypeDescriptor> types)
         {
             foreach (var type in types)
             {
@@ -203,7 +204,7 @@ public sealed record EventModelDescriptor
     /// when a source carries a field of its name, or when it is
     /// <see cref="FieldDescriptor.Generated" />.
     /// </summary>
-    public System.Collections.Generic.IReadOnlyList<HotspotDescriptor> IncompleteInformation =>
+    public IReadOnlyList<HotspotDescriptor> IncompleteInformation =>
         Slices
             .SelectMany(IncompleteInformationFor)
             .ToList();
@@ -212,19 +213,19 @@ public sealed record EventModelDescriptor
     /// The incomplete-information hotspots for one slice's container — see
     /// <see cref="IncompleteInformation" />.
     /// </summary>
-    public System.Collections.Generic.IReadOnlyList<HotspotDescriptor> IncompleteInformationFor(EventModelSliceDescriptor slice)
+    public IReadOnlyList<HotspotDescriptor> IncompleteInformationFor(EventModelSliceDescriptor slice)
     {
-        System.ArgumentNullException.ThrowIfNull(slice);
+        ArgumentNullException.ThrowIfNull(slice);
 
         // Only a slice with declared or specified evidence is checked.
         if (!slice.HasRung(EventModelProvenance.Declared) && !slice.HasRung(EventModelProvenance.Specified))
         {
             // A slice with no declared or specified rung yields nothing, even if its shapes have
             // gaps.
-            return System.Array.Empty<HotspotDescriptor>();
+            return Array.Empty<HotspotDescriptor>();
         }
 
-        var hotspots = new System.Collections.Generic.List<HotspotDescriptor>();
+        var hotspots = new List<HotspotDescriptor>();
 
         // A pattern not listed here yields no hotspots. A slice with no pattern is checked as a
         // command.
@@ -270,7 +271,7 @@ public sealed record EventModelDescriptor
             {
                 // An emitted event's fields must come from the command, the aggregates,
                 // the decider model or the consumed events.
-                var sources = new System.Collections.Generic.List<JasperFx.Descriptors.TypeDescriptor>();
+                var sources = new List<TypeDescriptor>();
                 if (slice.CommandType is { } command)
                 {
                     sources.Add(command);
@@ -326,7 +327,7 @@ public sealed record EventModelDescriptor
         return hotspots;
     }
 
-    private bool comesFrom(FieldDescriptor field, System.Collections.Generic.IReadOnlyList<JasperFx.Descriptors.TypeDescriptor> sources)
+    private bool comesFrom(FieldDescriptor field, IReadOnlyList<TypeDescriptor> sources)
     {
         if (field.Mapping is { } mapping)
         {
@@ -365,7 +366,7 @@ public sealed record EventModelDescriptor
     /// Computed rather than carried, like <see cref="IncompleteInformation" />. See
     /// <see cref="EventModelLinks" /> for the rules.
     /// </remarks>
-    public System.Collections.Generic.IReadOnlyList<EventModelLink> Links => EventModelLinks.Compute(this);
+    public IReadOnlyList<EventModelLink> Links => EventModelLinks.Compute(this);
 
     /// <summary>
     /// This descriptor with every contribution that carries no provenance of its own stamped
@@ -391,17 +392,17 @@ public sealed record EventModelDescriptor
     /// kept, and each spelling dropped is a hotspot on every slice using the type, or on the
     /// model when no slice does.
     /// </remarks>
-    public static EventModelDescriptor Merge(string name, System.Collections.Generic.IEnumerable<EventModelDescriptor> descriptors)
+    public static EventModelDescriptor Merge(string name, IEnumerable<EventModelDescriptor> descriptors)
     {
-        var slices = new System.Collections.Generic.List<EventModelSliceDescriptor>();
-        var byName = new System.Collections.Generic.Dictionary<string, int>(System.StringComparer.Ordinal);
-        var aggregates = new System.Collections.Generic.List<AggregateDescriptor>();
-        var hotspotKeys = new System.Collections.Generic.HashSet<string>(System.StringComparer.Ordinal);
-        var hotspots = new System.Collections.Generic.List<HotspotDescriptor>();
-        var assignments = new System.Collections.Generic.List<DomainAssignmentDescriptor>();
-        var declaredAggregates = new System.Collections.Generic.List<JasperFx.Descriptors.TypeDescriptor>();
-        var tags = new System.Collections.Generic.List<EventTagDescriptor>();
-        var shapes = new System.Collections.Generic.List<TypeShapeDescriptor>();
+        var slices = new List<EventModelSliceDescriptor>();
+        var byName = new Dictionary<string, int>(StringComparer.Ordinal);
+        var aggregates = new List<AggregateDescriptor>();
+        var hotspotKeys = new HashSet<string>(StringComparer.Ordinal);
+        var hotspots = new List<HotspotDescriptor>();
+        var assignments = new List<DomainAssignmentDescriptor>();
+        var declaredAggregates = new List<TypeDescriptor>();
+        var tags = new List<EventTagDescriptor>();
+        var shapes = new List<TypeShapeDescriptor>();
         var labels = new EventModelLabelIndex();
         foreach (var descriptor in descriptors)
         {
@@ -409,7 +410,7 @@ public sealed record EventModelDescriptor
             assignments.AddRange(descriptor.DomainAssignments);
             foreach (var tag in descriptor.Tags)
             {
-                var at = tags.FindIndex(x => string.Equals(x.Name, tag.Name, System.StringComparison.Ordinal));
+                var at = tags.FindIndex(x => string.Equals(x.Name, tag.Name, StringComparison.Ordinal));
                 if (at < 0)
                 {
                     tags.Add(tag);
@@ -521,7 +522,7 @@ public sealed record EventModelDescriptor
     /// the disagreement is reported.
     /// </summary>
     private static EventTagDescriptor mergeTag(
-        EventTagDescriptor first, EventTagDescriptor second, System.Action<HotspotDescriptor> disagreement)
+        EventTagDescriptor first, EventTagDescriptor second, Action<HotspotDescriptor> disagreement)
     {
         var firstRank = first.Provenance ?? default;
         var secondRank = second.Provenance ?? default;
@@ -532,7 +533,7 @@ public sealed record EventModelDescriptor
 
         // The same type seen twice prefers the assembly-qualified one; different types are
         // reported as a disagreement.
-        JasperFx.Descriptors.TypeDescriptor type;
+        TypeDescriptor type;
         if (first.Type is null || second.Type is null)
         {
             type = first.Type ?? second.Type;
@@ -562,8 +563,8 @@ public sealed record EventModelDescriptor
     // own inherits them from the slices that hold that aggregate or start its stream —
     // but only when those slices agree on exactly one domain and chapter.
     private static void placeSnapshotsOfDeclaredAggregates(
-        System.Collections.Generic.List<EventModelSliceDescriptor> slices,
-        System.Collections.Generic.List<JasperFx.Descriptors.TypeDescriptor> declaredAggregates)
+        List<EventModelSliceDescriptor> slices,
+        List<TypeDescriptor> declaredAggregates)
     {
         if (declaredAggregates.Count == 0)
         {
@@ -610,7 +611,7 @@ public sealed record EventModelDescriptor
     // stronger one, and identity types that differ are reported as a disagreement.
     private static AggregateDescriptor mergeIdentity(
         AggregateDescriptor entry, AggregateDescriptor first, AggregateDescriptor second,
-        System.Action<HotspotDescriptor> disagreement)
+        Action<HotspotDescriptor> disagreement)
     {
         var firstRank = first.Provenance ?? default;
         var secondRank = second.Provenance ?? default;
@@ -618,7 +619,7 @@ public sealed record EventModelDescriptor
             ? second.Provenance
             : first.Provenance ?? second.Provenance;
 
-        JasperFx.Descriptors.TypeDescriptor identityType;
+        TypeDescriptor identityType;
         if (first.IdentityType is null || second.IdentityType is null)
         {
             identityType = first.IdentityType ?? second.IdentityType;
@@ -649,13 +650,13 @@ public sealed record EventModelDescriptor
     /// </summary>
     internal static HotspotDescriptor TypeDisagreement(
         EventModelRole role, string subject,
-        JasperFx.Descriptors.TypeDescriptor first, EventModelProvenance firstRank,
-        JasperFx.Descriptors.TypeDescriptor second, EventModelProvenance secondRank, bool secondStronger)
+        TypeDescriptor first, EventModelProvenance firstRank,
+        TypeDescriptor second, EventModelProvenance secondRank, bool secondStronger)
     {
         // When the two types share a short name, the claims show full names so the report
         // tells them apart.
-        var sameName = string.Equals(first.Name, second.Name, System.StringComparison.Ordinal);
-        string display(JasperFx.Descriptors.TypeDescriptor t) =>
+        var sameName = string.Equals(first.Name, second.Name, StringComparison.Ordinal);
+        string display(TypeDescriptor t) =>
             sameName ? t.FullName : t.Name;
         var firstClaim = new EventModelClaim(firstRank, display(first));
         var secondClaim = new EventModelClaim(secondRank, display(second));
@@ -674,17 +675,17 @@ public sealed record EventModelDescriptor
     /// <paramref name="descriptors" /> partitioned by <see cref="Name" /> in first-seen
     /// order, each group joined by <see cref="Merge" />.
     /// </summary>
-    public static System.Collections.Generic.IReadOnlyList<EventModelDescriptor> GroupByName(
-        System.Collections.Generic.IEnumerable<EventModelDescriptor> descriptors)
+    public static IReadOnlyList<EventModelDescriptor> GroupByName(
+        IEnumerable<EventModelDescriptor> descriptors)
     {
-        var order = new System.Collections.Generic.List<string>();
-        var byName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<EventModelDescriptor>>(System.StringComparer.Ordinal);
+        var order = new List<string>();
+        var byName = new Dictionary<string, List<EventModelDescriptor>>(StringComparer.Ordinal);
         foreach (var descriptor in descriptors)
         {
             // A null name throws here, since Dictionary rejects null keys.
             if (!byName.TryGetValue(descriptor.Name, out var group))
             {
-                byName[descriptor.Name] = group = new System.Collections.Generic.List<EventModelDescriptor>();
+                byName[descriptor.Name] = group = new List<EventModelDescriptor>();
                 order.Add(descriptor.Name);
             }
 
@@ -697,7 +698,7 @@ public sealed record EventModelDescriptor
     }
 
     /// <summary>Deconstructs into <c>(Name, Slices)</c>.</summary>
-    public void Deconstruct(out string Name, out System.Collections.Generic.IReadOnlyList<EventModelSliceDescriptor> Slices)
+    public void Deconstruct(out string Name, out IReadOnlyList<EventModelSliceDescriptor> Slices)
     {
         Name = this.Name;
         Slices = this.Slices;

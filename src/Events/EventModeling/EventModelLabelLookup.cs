@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using JasperFx.Descriptors;
 
@@ -141,7 +142,7 @@ public sealed class EventModelLabelLookup
 
         if (type.IsEnum)
         {
-            foreach (var field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
+            foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public))
             {
                 // Every public static field of an enum is one of its members. A member with no
                 // label is still registered, so it can resolve by name.
@@ -156,9 +157,9 @@ public sealed class EventModelLabelLookup
         var parameters = type.GetConstructors().SelectMany(x => x.GetParameters()).ToList();
 
         // Indexers are skipped because they have no single value a title could name.
-        foreach (var member in type.GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)
-                     .Where(x => x.GetIndexParameters().Length == 0).Cast<System.Reflection.MemberInfo>()
-                     .Concat(type.GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)))
+        foreach (var member in type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                     .Where(x => x.GetIndexParameters().Length == 0).Cast<MemberInfo>()
+                     .Concat(type.GetFields(BindingFlags.Public | BindingFlags.Instance)))
         {
             // Parameter names are compared ignoring case, so a camel-cased constructor parameter
             // still lends its label to the property of the same name.

@@ -45,10 +45,10 @@ internal sealed class EventModelLabelIndex : IEventModelTypeVisitor
     /// (mutates <paramref name="slices"/> in place, skipping a hotspot the slice already holds), and
     /// return the ones no slice carries.
     /// </summary>
-    public IReadOnlyList<HotspotDescriptor> PlaceDisagreements(System.Collections.Generic.IList<EventModelSliceDescriptor> slices)
+    public IReadOnlyList<HotspotDescriptor> PlaceDisagreements(IList<EventModelSliceDescriptor> slices)
     {
         resolve();
-        var uncarried = new System.Collections.Generic.List<HotspotDescriptor>();
+        var uncarried = new List<HotspotDescriptor>();
         foreach (var disagreement in _disagreements)
         {
             // Resolved now rather than when recorded: a declaration seen alone may since have
@@ -184,7 +184,7 @@ internal sealed class EventModelLabelIndex : IEventModelTypeVisitor
         else add(_real, real: true, key: type.FullName, name: type.Name, label, rung);
     }
 
-    private void add(System.Collections.Generic.Dictionary<string, Entry> entries, bool real, string key,
+    private void add(Dictionary<string, Entry> entries, bool real, string key,
         string name, string label, EventModelProvenance rung)
     {
         var candidate = new Entry(label, rung);
@@ -295,12 +295,12 @@ internal sealed class EventModelLabelIndex : IEventModelTypeVisitor
     /// </summary>
     private static bool isDeclaration(TypeDescriptor type) => string.IsNullOrEmpty(type.AssemblyName);
 
-    private readonly System.Collections.Generic.Dictionary<string, Entry> _real = new(StringComparer.Ordinal);
-    private System.Collections.Generic.Dictionary<string, Entry> _merged = new(StringComparer.Ordinal);
-    private readonly System.Collections.Generic.Dictionary<string, Entry> _declared = new(StringComparer.Ordinal);
-    private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.HashSet<string>> _realNames = new(StringComparer.Ordinal);
-    private readonly System.Collections.Generic.List<Disagreement> _disagreements = new();
-    private readonly System.Collections.Generic.HashSet<string> _disagreementKeys = new(StringComparer.Ordinal);
+    private readonly Dictionary<string, Entry> _real = new(StringComparer.Ordinal);
+    private Dictionary<string, Entry> _merged = new(StringComparer.Ordinal);
+    private readonly Dictionary<string, Entry> _declared = new(StringComparer.Ordinal);
+    private readonly Dictionary<string, HashSet<string>> _realNames = new(StringComparer.Ordinal);
+    private readonly List<Disagreement> _disagreements = new();
+    private readonly HashSet<string> _disagreementKeys = new(StringComparer.Ordinal);
 
     /// <summary>
     /// A struct visitor goes to the walk by ref, so Found survives it.
