@@ -471,11 +471,11 @@ public sealed record EventModelDescriptor
                 // assembly name is kept. A tie keeps the earlier one. Only the identity type and
                 // provenance are rewritten on that entry. Every other member comes from the kept
                 // entry as it stands.
-                var second = string.IsNullOrEmpty(first.Type.AssemblyName) && !string.IsNullOrEmpty(declaredAggregate.Type.AssemblyName)
+                var kept = string.IsNullOrEmpty(first.Type.AssemblyName) && !string.IsNullOrEmpty(declaredAggregate.Type.AssemblyName)
                     ? declaredAggregate
                     : first;
 
-                aggregates[at] = mergeIdentity(second, first, declaredAggregate,
+                aggregates[at] = mergeIdentity(kept, first, declaredAggregate,
                     hotspot => { if (hotspotKeys.Add($"{hotspot.Origin}:{hotspot.Text}")) { hotspots.Add(hotspot); } });
             }
 

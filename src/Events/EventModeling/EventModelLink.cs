@@ -112,7 +112,7 @@ public static class EventModelLinks
         return links
             .OrderBy(x => x.cause)
             .ThenBy(x => x.effect)
-            .ThenBy(x => (int)x.link.Kind)
+            .ThenBy(x => x.link.Kind)
             .ThenBy(x => x.link.Via.FullName, StringComparer.Ordinal)
             .Select(x => x.link)
             .ToList();

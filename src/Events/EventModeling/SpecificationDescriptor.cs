@@ -43,13 +43,11 @@ public sealed record SpecificationDescriptor
             // Keep Body.Rule and Rule in agreement by construction: the explicit Rule
             // claim wins whenever it is set and differs from whatever text the
             // envelope’s Body carried.
-            var body = _body;
-            var modelRule = _rule;
             // The check is ordinal and case-sensitive. A copy is made only when the rules differ;
             // otherwise the stored body is returned. With no envelope Rule, the body's own rule is
             // kept unchanged.
-            return body != null && modelRule != null && !string.Equals(body.Rule, modelRule, StringComparison.Ordinal)
-                ? body with { Rule = modelRule }
+            return _body != null && _rule != null && !string.Equals(_body.Rule, _rule, StringComparison.Ordinal)
+                ? _body with { Rule = _rule }
                 : _body;
         }
 
