@@ -191,16 +191,16 @@ internal sealed class EventModelLabelIndex : IEventModelTypeVisitor
         // Real types and declarations alike settle by provenance; between equal provenances the
         // first spelling seen stays.
         entries[key] = entries.TryGetValue(key, out var current)
-            ? settle(name, current, candidate, byRung: true, real, key)
+            ? settle(name, current, candidate, real, key)
             : candidate;
     }
 
     /// <summary>Greater provenance wins; the same label twice is not a disagreement.</summary>
-    private Entry settle(string name, Entry current, Entry candidate, bool byRung, bool real, string id)
+    private Entry settle(string name, Entry current, Entry candidate, bool real, string id)
     {
         // The same label at a stronger rung still replaces the entry, so a later disagreement
         // cites the stronger provenance.
-        var replace = byRung && EventModelLabels.WinsOver(candidate.Rung, current.Rung);
+        var replace = EventModelLabels.WinsOver(candidate.Rung, current.Rung);
         if (string.Equals(current.Label, candidate.Label, StringComparison.Ordinal))
             return replace ? candidate : current;
 
@@ -268,9 +268,8 @@ internal sealed class EventModelLabelIndex : IEventModelTypeVisitor
         foreach (var (name, (label, rung)) in _declared)
         {
             var full = onlyRealTypeNamed(name);
-            // Here byRung is true, so a declaration replaces the real label only when its
-            // provenance wins.
-            if (full != null) _merged[full] = _merged.TryGetValue(full, out var current) ? settle(name, current, new(label, rung), byRung: true, real: true, id: full) : new(label, rung);
+            // A declaration replaces the real label only when its provenance wins.
+            if (full != null) _merged[full] = _merged.TryGetValue(full, out var current) ? settle(name, current, new(label, rung), real: true, id: full) : new(label, rung);
         }
     }
 
